@@ -571,6 +571,20 @@ namespace ChangeSender
             e.Cancel=!DoItemSend(this, e.Item);
         }
 
+        /// <summary>
+        /// Remembers the mail selected in the explorer as the original for the next reply; null when
+        /// the selection holds no mail.
+        /// </summary>
+        private void adxOutlookEvents_ExplorerSelectionChange(object sender, object explorer)
+        {
+            GlobalLastMail = null;
+            Outlook.Selection selection = (explorer as Outlook._Explorer).Selection;
+            if (selection.Count > 0)
+            {
+                GlobalLastMail = selection.Item(1) as Outlook.MailItem;
+            }
+        }
+
         private void adxOutlookEvents_NewInspector(object sender, object inspector, string folderName)
         {
             if (inspector is Outlook.Inspector)

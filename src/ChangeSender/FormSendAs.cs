@@ -5,6 +5,8 @@ using System.Text;
 using System.Windows.Forms;
 
 using Seldenix;
+using Outlook = Microsoft.Office.Interop.Outlook;
+using Office = Microsoft.Office.Core;
 
 using AddinExpress.MSO;
 
