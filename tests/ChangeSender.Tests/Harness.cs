@@ -71,7 +71,9 @@ namespace ChangeSender.Tests
                 foreach (Form f in Application.OpenForms)
                     if (f.GetType() == queue.Peek().Item1 && f.Visible)
                     {
-                        queue.Dequeue().Item2(f);
+                        // Run after the tick, so that the timer ticks again in a dialog the step opens.
+                        Action<Form> step = queue.Dequeue().Item2;
+                        f.BeginInvoke((Action)(() => step(f)));
                         return;
                     }
             };

@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using Outlook = Microsoft.Office.Interop.Outlook;
+using static ChangeSender.Tests.Harness;
+
+namespace ChangeSender.Tests
+{
+    /// <summary>The add-in's panes and dialogs in the stand-in Outlook's windows.</summary>
+    public class HostTests : IDisposable
+    {
+        readonly Harness h = new Harness();
+
+        public void Dispose()
+        {
+            h.Dispose();
+        }
+
+        static T Pane<T>(Outlook.Inspector inspector) where T : Form
+        {
+            return inspector.Controls.OfType<T>().Single();
+        }
+
+        Outlook.MailItem NewMail(out Outlook.Inspector inspector)
+        {
+            Outlook.MailItem mail = h.App.CreateItem(Outlook.OlItemType.olMailItem);
+            inspector = h.App.Display(mail);
+            Application.DoEvents();
+            return mail;
+        }
+
+        [Fact]
+        public void Options_from_the_pane_add_a_profile_refuse_a_duplicate_and_OK_saves()
+        {
+            cSettings s = h.Seed("anna@firm.example", "sales@firm.example");
+            s.Admin_allowProfileEdit = true;
+            s.SaveSettings();
+            h.Start();
+            Outlook.Inspector inspector;
+            NewMail(out inspector);
+            FormSendAs pane = Pane<FormSendAs>(inspector);
+
+            Action<Form> addHelp = f => { Fill(f, "tbName", "Help"); Fill(f, "tbEmail", "help@firm.example"); Click(f, "btnOK"); };
+            Answer(() => Click(pane, "SendAsProperties"),
+                On<ConfigureForm>(f => Click(f, "bAdd")), On<FormMailprofile>(addHelp),
+                On<ConfigureForm>(f => Click(f, "bAdd")), On<FormMailprofile>(addHelp), On<FormEmailAlreadyExists>(f => Click(f, "btnOK")),
+                On<ConfigureForm>(f => Click(f, "btnOK")));
+
+            cSettings saved = new cSettings();
+            saved.LoadSettings(true);
+            Assert.Equal(new[] { "anna@firm.example", "sales@firm.example", "help@firm.example" }, saved.Profiles.ToArray().Select(p => p.ToString()));
+            Assert.Equal(3, ((ComboBox)pane.Controls.Find("cbSendas", true)[0]).Items.Count);
+        }
+
+        [Fact]
+        public void Choosing_a_sender_in_the_pane_writes_Send_as_and_the_sent_mail_shows_it()
+        {
+            h.Seed("anna@firm.example", "sales@firm.example");
+            h.Start();
+            Outlook.Inspector inspector;
+            Outlook.MailItem mail = NewMail(out inspector);
+            ((ComboBox)Pane<FormSendAs>(inspector).Controls.Find("cbSendas", true)[0]).SelectedIndex = 1;
+            Assert.Equal("sales@firm.example", mail.UserProperties.Find("Send as").Value);
+
+            mail.Send();
+            Outlook.Inspector read = h.App.Display(h.App.SentItems.Items.Single());
+            Application.DoEvents();
+            Assert.Equal("\"sales\" <sales@firm.example>", Pane<FormSentAs>(read).Controls.Find("lblSentas", true)[0].Text);
+            Assert.Empty(read.Controls.OfType<FormSendAs>());
+        }
+    }
+}
