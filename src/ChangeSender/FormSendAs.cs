@@ -447,11 +447,14 @@ namespace ChangeSender
                         String before_string = mailitem.HTMLBody.Substring(0, end);
                         String after_string = mailitem.HTMLBody.Substring(end);
 
-                        // Only a space is appended here; before_string, after_string and signature
-                        // are not used in this branch.
+                        // The signature goes between the anchors that the replace branch above
+                        // looks for, so choosing another profile replaces it.
                         mailitem.HTMLBody =
-                            mailitem.HTMLBody
-                            + " "
+                            before_string
+                            + "<p class=MsoNormal><a name=\"_cssigs\"></a>&nbsp;</p>"
+                            + signature
+                            + "<p class=MsoNormal><a name=\"_cssige\"></a></p>"
+                            + after_string
                         ;
                       }
                     }

@@ -63,7 +63,9 @@ namespace Microsoft.Office.Interop.Outlook
         /// <summary>Each .eml becomes a received mail: its header block (CRLF) as transport headers, To and CC as recipients.</summary>
         public static void LoadInbox(Application app, string folder)
         {
-            foreach (string path in Directory.GetFiles(folder, "*.eml"))
+            string[] files = Directory.GetFiles(folder, "*.eml");
+            Array.Sort(files);
+            foreach (string path in files)
             {
                 string text = File.ReadAllText(path).Replace("\r\n", "\n");
                 int end = text.IndexOf("\n\n");

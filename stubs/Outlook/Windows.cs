@@ -120,10 +120,10 @@ namespace Microsoft.Office.Interop.Outlook
             Controls.Add(MenuBar);
             MainMenuStrip = MenuBar;
             Folders.Items.AddRange(new object[] { app.Inbox.Name, app.SentItems.Name });
-            Folders.SelectedIndexChanged += (s, e) => ShowFolder(Folders.SelectedIndex == 0 ? app.Inbox : app.SentItems);
+            Folders.Click += (s, e) => ShowFolder(Folders.SelectedIndex == 1 ? app.SentItems : app.Inbox);
             Mails.SelectedIndexChanged += (s, e) => Select(Mails.SelectedIndex);
             Inline.Send.Click += (s, e) => { Inline.Visible = false; ShowFolder(CurrentFolder); };
-            Activated += (s, e) => ShowFolder(CurrentFolder);
+            Load += (s, e) => ShowFolder(app.Inbox);
         }
 
         MailItem Selected
@@ -134,7 +134,8 @@ namespace Microsoft.Office.Interop.Outlook
         public void ShowFolder(MAPIFolder folder)
         {
             if (Inline.Visible) return;
-            CurrentFolder = folder ?? app.Inbox;
+            CurrentFolder = folder;
+            Folders.SelectedIndex = folder == app.Inbox ? 0 : 1;
             Mails.Items.Clear();
             foreach (MailItem m in CurrentFolder.Items) Mails.Items.Add(m.Subject + "    " + (m.SenderEmailAddress != "" ? m.SenderEmailAddress : m.To));
             Select(-1);

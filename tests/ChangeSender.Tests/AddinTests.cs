@@ -100,6 +100,8 @@ namespace ChangeSender.Tests
             mail.Send();
             Assert.Equal("\"anna\" <anna@firm.example>", mail.UserProperties.Find("Sent as").Value);
             Assert.Contains(mail, h.App.SentItems.Items);
+            // Stored through MAPI as a named internet header, which the sent mail carries.
+            Assert.Contains("\r\nX-ChangeSender: \"anna\" <anna@firm.example>\r\n", mail.TransportHeaders);
         }
 
         [Fact]

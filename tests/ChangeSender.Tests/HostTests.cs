@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
@@ -68,6 +70,28 @@ namespace ChangeSender.Tests
             Application.DoEvents();
             Assert.Equal("\"sales\" <sales@firm.example>", Pane<FormSentAs>(read).Controls.Find("lblSentas", true)[0].Text);
             Assert.Empty(read.Controls.OfType<FormSendAs>());
+        }
+
+        [Fact]
+        public void The_chosen_profiles_signature_goes_into_a_new_mail_once_and_another_choice_replaces_it()
+        {
+            cSettings s = h.Seed("anna@firm.example", "sales@firm.example");
+            ((cMailprofile)s.Profiles[0]).signature = "Anna";
+            ((cMailprofile)s.Profiles[1]).signature = "Sales";
+            s.SaveSettings();
+            string folder = Path.Combine(h.AppData, "Microsoft", "Signatures");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "Anna.htm"), "<html><body lang=EN><p>Anna Berg</p></body></html>");
+            File.WriteAllText(Path.Combine(folder, "Sales.htm"), "<html><body><p>Sales team</p></body></html>");
+            h.Start();
+            Outlook.Inspector inspector;
+            Outlook.MailItem mail = NewMail(out inspector);
+            Assert.Contains("<body><p class=MsoNormal><a name=\"_cssigs\"></a>&nbsp;</p><p>Anna Berg</p><p class=MsoNormal><a name=\"_cssige\"></a></p>", mail.HTMLBody);
+
+            ((ComboBox)Pane<FormSendAs>(inspector).Controls.Find("cbSendas", true)[0]).SelectedIndex = 1;
+            Assert.Contains("<p>Sales team</p>", mail.HTMLBody);
+            Assert.DoesNotContain("Anna Berg", mail.HTMLBody);
+            Assert.Single(Regex.Matches(mail.HTMLBody, "_cssigs"));
         }
     }
 }
