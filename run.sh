@@ -9,13 +9,17 @@ dotnet build tests/ChangeSender.Tests -nologo -v q
 export MONO_IOMAP=all
 case "${1:-}" in
   test)
-    HOME=$(mktemp -d) xvfb-run -a dotnet test tests/ChangeSender.Tests --no-build ;;
+    # The tests start the licence server stand-in on the port that http_proxy names.
+    HOME=$(mktemp -d) http_proxy=http://127.0.0.1:18080 xvfb-run -a dotnet test tests/ChangeSender.Tests --no-build ;;
   start)
     export HOME=$PWD/.home XDG_CONFIG_HOME=$PWD/.home/.config
     mkdir -p "$XDG_CONFIG_HOME/Microsoft/Signatures"
     cp -n samples/Signatures/*.htm "$XDG_CONFIG_HOME/Microsoft/Signatures/"
     mono bin/Outlook.exe /regserver bin/ChangeSender.dll
-    mono bin/Outlook.exe samples/Inbox ;;
+    # The licence server stand-in, reached as the proxy by the add-in's web requests.
+    mono bin/LicenceServer.exe 18080 &
+    trap 'kill $!' EXIT
+    http_proxy=http://127.0.0.1:18080 mono bin/Outlook.exe samples/Inbox ;;
   *)
     echo "usage: $0 test|start" >&2
     exit 2 ;;
