@@ -10,7 +10,7 @@ export MONO_IOMAP=all
 case "${1:-}" in
   test)
     # The tests start the licence server stand-in on the port that http_proxy names.
-    HOME=$(mktemp -d) http_proxy=http://127.0.0.1:18080 xvfb-run -a dotnet test tests/ChangeSender.Tests --no-build ;;
+    HOME=$(mktemp -d) http_proxy=http://127.0.0.1:18080 xvfb-run -a dotnet test tests/ChangeSender.Tests --no-build --blame-hang-timeout 5m --blame-hang-dump-type none ;;
   start)
     export HOME=$PWD/.home XDG_CONFIG_HOME=$PWD/.home/.config
     mkdir -p "$XDG_CONFIG_HOME/Microsoft/Signatures"

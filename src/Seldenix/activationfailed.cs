@@ -49,7 +49,7 @@ namespace Seldenix {
             this.label2.Location = new Point(12, 88);
             this.label2.Name = "label2";
             this.label2.Size = new Size(150, 20);
-            this.label2.Text = "Activation code from the page:";
+            this.label2.Text = "Activation code:";
             // tbRetcode
             this.tbRetcode.Location = new Point(168, 85);
             this.tbRetcode.Name = "tbRetcode";

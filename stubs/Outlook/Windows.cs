@@ -179,9 +179,11 @@ namespace Microsoft.Office.Interop.Outlook
         }
 
         /// <summary>The Options dialog: one tab for each page that add-ins add.</summary>
-        public Form ShowOptions()
+        public void ShowOptions()
         {
             Form f = new Form { Text = "Options", Size = new Size(480, 360) };
+            f.AcceptButton = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
+            f.Controls.Add((Button)f.AcceptButton);
             TabControl tabs = new TabControl { Dock = DockStyle.Fill };
             foreach (var page in app.RaiseOptionsPagesAdd())
             {
@@ -191,8 +193,7 @@ namespace Microsoft.Office.Interop.Outlook
                 tabs.TabPages.Add(t);
             }
             f.Controls.Add(tabs);
-            f.Show(this);
-            return f;
+            f.ShowDialog(this);
         }
     }
 

@@ -1,10 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Seldenix;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
+using Office = Microsoft.Office.Core;
 using static ChangeSender.Tests.Harness;
 
 namespace ChangeSender.Tests
@@ -62,7 +64,16 @@ namespace ChangeSender.Tests
             saved.LoadSettings(true);
             Assert.Equal(DateTime.Now.ToString("yyyyMMdd"), saved.Last_Validation);
             Assert.Equal(2, saved.Profiles.Count);
-            Assert.Equal("?", h.App.ActiveExplorer().CommandBars["Menu Bar"].Controls.Find(c => c.Caption == "?").Caption);
+
+            // "? > ChangeSender Info" in the explorer's menu bar, and the page in Tools > Options.
+            Office.CommandBarPopup help = (Office.CommandBarPopup)h.App.ActiveExplorer().CommandBars["Menu Bar"].Controls.Find(c => c.Caption == "?");
+            Answer(() => ((Office.CommandBarButton)help.Controls.Single(c => c.Caption == "ChangeSender Info")).Execute(), On<AboutBox>(f => Click(f, "btnOK")));
+            Answer(() => h.App.ActiveExplorer().ShowOptions(), On<Form>(f =>
+            {
+                Assert.Equal("ChangeSender", f.Controls.OfType<TabControl>().Single().TabPages[0].Text);
+                Assert.Single(f.Controls.Find("btnOptions", true));
+                f.DialogResult = DialogResult.OK;
+            }));
         }
 
         [Fact]
@@ -102,6 +113,20 @@ namespace ChangeSender.Tests
             Assert.Contains(mail, h.App.SentItems.Items);
             // Stored through MAPI as a named internet header, which the sent mail carries.
             Assert.Contains("\r\nX-ChangeSender: \"anna\" <anna@firm.example>\r\n", mail.TransportHeaders);
+        }
+
+        [Fact]
+        public void Five_days_before_its_end_the_trial_warns_and_remembers_it()
+        {
+            cSettings s = h.Seed("anna@firm.example");
+            s.ID = new TrialStart(s).ID(DateTime.Now.AddDays(-26));
+            s.SaveSettings();
+            AddinModule addin = null;
+            Answer(() => addin = h.Start(), On<TrialExpiresIn5Days>(f => Click(f, "btnOK")));
+            Assert.True(addin.License.Is_valid());
+            cSettings saved = new cSettings();
+            saved.LoadSettings(true);
+            Assert.True(saved.Warned_about_5_days_left);
         }
 
         [Fact]
