@@ -17,8 +17,8 @@ namespace Microsoft.Office.Interop.Outlook
         public MailView()
         {
             Panel fields = new Panel { Dock = DockStyle.Top, Height = 50 };
-            fields.Controls.Add(Line("Subject:", Subject, 25));
-            fields.Controls.Add(Line("To:", To, 0));
+            fields.Controls.Add(Line("Subject:", Subject));
+            fields.Controls.Add(Line("To:", To));
             fields.Controls.Add(Send);
             Controls.Add(Body);
             Controls.Add(fields);
@@ -28,7 +28,7 @@ namespace Microsoft.Office.Interop.Outlook
             Body.TextChanged += (s, e) => { if (item.HTMLBody != Body.Text) item.HTMLBody = Body.Text; };
         }
 
-        static Control Line(string label, TextBox box, int top)
+        static Control Line(string label, TextBox box)
         {
             Panel p = new Panel { Dock = DockStyle.Top, Height = 25 };
             box.Dock = DockStyle.Fill;
