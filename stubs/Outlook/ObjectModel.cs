@@ -131,12 +131,20 @@ namespace Microsoft.Office.Interop.Outlook
             return this[(int)Index - 1];
         }
 
-        /// <summary>Adds every address of a header-style list such as "A &lt;a@x.org&gt;, b@y.org".</summary>
+        /// <summary>Adds every address of a header-style list such as "A &lt;a@x.org&gt;, b@y.org";
+        /// an entry that is not (yet) an address stays unresolved, as Outlook keeps what is typed.</summary>
         public void AddList(string list)
         {
             if (list.Trim() == "") return;
-            foreach (MailAddress a in new MailAddressCollection { list })
-                Add(new Recipient { Name = a.DisplayName, Address = a.Address });
+            try
+            {
+                foreach (MailAddress a in new MailAddressCollection { list })
+                    Add(new Recipient { Name = a.DisplayName, Address = a.Address });
+            }
+            catch (FormatException)
+            {
+                if (list.Contains(",")) foreach (string part in list.Split(',')) AddList(part);
+            }
         }
     }
 
