@@ -431,6 +431,7 @@ namespace ChangeSender
                     if (lpNameIDPtr != IntPtr.Zero)
                     {
                         Marshal.DestroyStructure(lpNameIDPtr, typeof(SPropValue));
+                        Marshal.FreeHGlobal(lpNameIDPtr);
                     }
                     if (propTagsPtr != IntPtr.Zero)
                     {
@@ -446,6 +447,7 @@ namespace ChangeSender
                     if (iidPtr != IntPtr.Zero)
                     {
                         Marshal.DestroyStructure(iidPtr, typeof(Guid));
+                        Marshal.FreeHGlobal(iidPtr);
                     }
                     if (lpszNameString != IntPtr.Zero)
                     {
@@ -454,6 +456,7 @@ namespace ChangeSender
                     if (nameIDsPtr != IntPtr.Zero)
                     {
                         Marshal.DestroyStructure(nameIDsPtr, typeof(MAPINAMEID));
+                        Marshal.FreeHGlobal(nameIDsPtr);
                     }
                 }
             }

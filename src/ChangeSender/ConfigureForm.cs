@@ -103,9 +103,10 @@ namespace ChangeSender
 
 			Mailprofiles = new ArrayList();
 			Mailprofiles.Clear();
-			// Profile objects are shared with Settings, not cloned. Edits made through mp.Edit
-			// therefore reach the stored objects even when the dialog is cancelled.
-			Mailprofiles.AddRange((ADXAddinModule.CurrentInstance as AddinModule).Settings.Profiles);
+			// Profile objects are copied, so edits made through mp.Edit reach the stored objects
+			// only in OK_Click.
+			foreach (cMailprofile mp in (ADXAddinModule.CurrentInstance as AddinModule).Settings.Profiles)
+				Mailprofiles.Add(mp.Clone());
 
 			Fill_Listbox();
 
@@ -291,14 +292,13 @@ namespace ChangeSender
 
 			if (mp.Edit(true, true, true))
 			{
-				// Normalize returns a new string that is discarded here, so the comparison below
-				// uses the address as entered. This check is case-sensitive.
-				mp.emailaddress.Normalize();
+				// The check below is case-insensitive, as on import.
+				mp.emailaddress = mp.emailaddress.Normalize();
 
 				bool found = false;
 				foreach(cMailprofile m in Mailprofiles)
 				{
-					if (m.emailaddress == mp.emailaddress)
+					if (m.emailaddress.ToLower() == mp.emailaddress.ToLower())
 					{
 						found = true;
 						break;
@@ -353,10 +353,10 @@ namespace ChangeSender
 				Mailprofiles.RemoveAt(i);
 				// Because Fill_Listbox puts displayed profiles first, moving a profile across the
 				// boundary between displayed and hidden profiles is undone by the regrouping. The
-				// selection set on the next line can then land on a different profile.
+				// selection follows the profile to where it ends up.
 				Mailprofiles.Insert(i - 1, mp);
 				Fill_Listbox();
-				cbProfiles.SetSelected(i - 1, true);
+				cbProfiles.SetSelected(Mailprofiles.IndexOf(mp), true);
 				cbProfiles.Refresh();
 			}
 
@@ -373,7 +373,7 @@ namespace ChangeSender
 				Mailprofiles.RemoveAt(i);
 				Mailprofiles.Insert(i + 1, mp);
 				Fill_Listbox();
-				cbProfiles.SetSelected(i + 1, true);
+				cbProfiles.SetSelected(Mailprofiles.IndexOf(mp), true);
 				cbProfiles.Refresh();
 			}
 
@@ -499,6 +499,7 @@ namespace ChangeSender
 				(ADXAddinModule.CurrentInstance as AddinModule).Settings.Admin_allowProfileEdit = cfg.allowProfileEdit;
 				(ADXAddinModule.CurrentInstance as AddinModule).Settings.Admin_default_email = cfg.default_email;
 				(ADXAddinModule.CurrentInstance as AddinModule).Settings.Admin_fixedSender = cfg.fixedSender;
+				(ADXAddinModule.CurrentInstance as AddinModule).Settings.Admin_fixedSenderNewEmail = cfg.fixedSenderNewEmail;
 				(ADXAddinModule.CurrentInstance as AddinModule).Settings.Profiles.Clear();
 				(ADXAddinModule.CurrentInstance as AddinModule).Settings.Profiles.Clear();
 				foreach(cMailprofile mc in cfg.Mailprofiles)

@@ -67,7 +67,7 @@ namespace ChangeSender {
             if (this.cbDoChangeSignature.Checked) {
                 profile.signature = this.cbSignatures.SelectedItem.ToString();
             }
-            else profile.signature = "";       
+            else if (this.cbDoChangeSignature.Enabled) profile.signature = "";       
         }
 
         private void cbDoChangeSignature_CheckedChanged(object sender, EventArgs e)

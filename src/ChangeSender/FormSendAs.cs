@@ -208,7 +208,7 @@ namespace ChangeSender
 
     //-------------------------------------------------------------
 
-    private void Fill_Listbox(String SendAs)
+    private String Fill_Listbox(String SendAs)
     {
       log("filllistbox");
       cbSendas.Items.Clear();
@@ -226,17 +226,17 @@ namespace ChangeSender
             cbSendas.SelectedItem = cbSendas.Items[no];
         }
       }
-      // Falls back to the first item when nothing matched. SendAs is a by-value parameter, so the
-      // change below does not reach the caller.
+      // Falls back to the first item when nothing matched, and returns that profile's address.
       if (cbSendas.SelectedItem == null && cbSendas.Items.Count > 0)
       {
         cbSendas.SelectedItem = cbSendas.Items[0];
-        // Profiles[0] is not always the profile shown as Items[0], because hidden profiles are
-        // skipped when the list is filled.
-        cMailprofile p = (ADXAddinModule.CurrentInstance as AddinModule).Settings.Profiles[0] as cMailprofile;
-        SendAs = p.emailaddress;
+        // Items[0] is the first displayed profile, because hidden profiles are skipped when the
+        // list is filled.
+        foreach (cMailprofile p in (ADXAddinModule.CurrentInstance as AddinModule).Settings.Profiles)
+          if (p.display_in_options) { SendAs = p.emailaddress; break; }
       }
       cbSendas.Refresh();
+      return SendAs;
     }
 
     private void FormSendAs_Load(object sender, EventArgs e)
@@ -270,9 +270,9 @@ namespace ChangeSender
       this.Height = 42;
       cbSendas.Enabled = true;
 
-      Outlook._Inspector inspector = outlook.ActiveInspector();
-      // ActiveInspector can be null while the compose window is still opening, so the first open
-      // inspector is used instead. That may belong to a different message.
+      // The inspector this pane sits in; ActiveInspector can be another one, or null while the
+      // compose window is still opening, and then the first open inspector is used instead.
+      Outlook._Inspector inspector = (InspectorObj as Outlook._Inspector) ?? outlook.ActiveInspector();
       if (inspector == null)
         if (outlook.Inspectors.Count > 0)
           inspector = outlook.Inspectors.Item(1);
@@ -290,14 +290,14 @@ namespace ChangeSender
 
           // Filling the list can fire SelectedIndexChanged, which overwrites "Send as" with the
           // selected profile's address.
-          Fill_Listbox(savedSendAs);
+          savedSendAs = Fill_Listbox(savedSendAs);
 
           u = mailitem.UserProperties.Find("Send as", Outlook.OlUserPropertyType.olText);
           if (u == null)
             mailitem.UserProperties.Add("Send as", Outlook.OlUserPropertyType.olText, true,
                 Outlook.OlUserPropertyType.olText);
           // Writes back the value read before filling, so the stored address stays unchanged when
-          // the pane is opened. It is an empty string when the property did not exist.
+          // the pane is opened; when it matched no profile, the first shown profile's address.
           mailitem.UserProperties.Item("Send as").Value = savedSendAs;
         }
       }
@@ -315,7 +315,7 @@ namespace ChangeSender
       log("selectedindexchanged");
 
       Outlook._Application outlook = OutlookAppObj as Outlook._Application;
-      Outlook._Inspector inspector = outlook.ActiveInspector();
+      Outlook._Inspector inspector = (InspectorObj as Outlook._Inspector) ?? outlook.ActiveInspector();
       if (inspector == null)
         if (outlook.Inspectors.Count > 0)
           inspector = outlook.Inspectors.Item(1);
@@ -514,7 +514,7 @@ namespace ChangeSender
       if (outlook == null)
         return;
 
-      Outlook._Inspector inspector = outlook.ActiveInspector();
+      Outlook._Inspector inspector = (InspectorObj as Outlook._Inspector) ?? outlook.ActiveInspector();
       if (inspector == null)
         if (outlook.Inspectors.Count > 0)
           inspector = outlook.Inspectors.Item(1);
@@ -545,7 +545,7 @@ namespace ChangeSender
           if (u != null)
             savedSendAs = u.Value.ToString();
 
-          Fill_Listbox(savedSendAs);
+          savedSendAs = Fill_Listbox(savedSendAs);
 
           u = mailitem.UserProperties.Find("Send as", Outlook.OlUserPropertyType.olText);
           if (u == null)

@@ -30,6 +30,12 @@ namespace ChangeSender
             return emailaddress;
         }
 
+        /// <summary>A copy whose edits leave this profile as it is.</summary>
+        public cMailprofile Clone()
+        {
+            return (cMailprofile)MemberwiseClone();
+        }
+
         /// <summary>
         /// Shows FormMailprofile on this profile; true when the user left it with OK, which has then
         /// written the changes into this profile.

@@ -427,6 +427,7 @@ namespace ChangeSender
             {
                 WelcomeForm f = new WelcomeForm();
                 f.ShowDialog();
+                f.Dispose();
                 Warned_user_about_server_component = true;
             }
 
@@ -454,7 +455,7 @@ namespace ChangeSender
 
             // CASE B - otherewise - check if user is contained in the own admin-config or the enterprise-account-admin-config
 
-            if (own_emailaddress == "")
+            if (own_emailaddress == "" || own_emailaddress == null)
                 own_emailaddress = Admin_default_email;
 
             ChangeSenderAdminConfig.cChangeSenderAdminConfig CurrentConfig = new ChangeSenderAdminConfig.cChangeSenderAdminConfig();
@@ -554,6 +555,7 @@ namespace ChangeSender
                         // Disable_Addin is not saved.
                         this.Disable_Addin = true;
                     }
+                    formNeedCFG.Dispose();
                 }
             }
             // The same chain runs again because the import above may have replaced the admin

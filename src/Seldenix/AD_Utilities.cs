@@ -24,8 +24,9 @@ namespace Seldenix
         string strUserDomain = System.Environment.UserDomainName;
         // The default naming context from rootDSE makes the search cover the whole domain tree of
         // the logged-on user.
-        DirectoryEntry rootEntry = new DirectoryEntry("LDAP://rootDSE");
-        string rootAddress = rootEntry.Properties["defaultNamingContext"].Value.ToString();
+        string rootAddress;
+        using (DirectoryEntry rootEntry = new DirectoryEntry("LDAP://rootDSE"))
+          rootAddress = rootEntry.Properties["defaultNamingContext"].Value.ToString();
         string filterAttribute = @"LDAP://" + rootAddress;
 
         // The user name is escaped so characters such as * or ( cannot change the filter.
@@ -38,11 +39,10 @@ namespace Seldenix
           {
             mySearcher.Filter = strFilter;
 
-            SearchResultCollection mycontacts = mySearcher.FindAll();
-
             // With no match, result is null and the next line throws; the catch turns that into
             // Emails = null.
-            result = (mycontacts.Count == 0) ? null : mycontacts[0];
+            using (SearchResultCollection mycontacts = mySearcher.FindAll())
+              result = (mycontacts.Count == 0) ? null : mycontacts[0];
 
             // A missing displayName or mail attribute also throws here, so the user gets no
             // addresses at all.

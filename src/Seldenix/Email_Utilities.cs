@@ -6,7 +6,7 @@ namespace Seldenix {
     // Email Validity Check
     public class Email_Utilities {
         public static bool IsValidEmail(string email) {
-            string strRegex = @"^[a-zA-Z0-9][\w\.-]*[a-zA-Z0-9]@[a-zA-Z0-9][\w\.-]*[a-zA-Z0-9]\.[a-zA-Z][a-zA-Z\.]*[a-zA-Z]$";
+            string strRegex = @"^[a-zA-Z0-9]([\w\.-]*[a-zA-Z0-9])?@[a-zA-Z0-9][\w\.-]*[a-zA-Z0-9]\.[a-zA-Z][a-zA-Z\.]*[a-zA-Z]$";
             Regex re = new Regex(strRegex, RegexOptions.IgnorePatternWhitespace);
             bool IsValid = false;
             if (string.IsNullOrEmpty(email)) {
@@ -95,7 +95,7 @@ namespace Seldenix {
                 foo = foo.ToLower();
                 if (foo.IndexOf("@", 0) > 0 && foo.IndexOf("@", 0) < foo.Length - 1) {
                     string domainpart = foo.Substring(foo.IndexOf("@", 0) + 1);
-                    if (domainpart.IndexOf("@", 0) <= 0
+                    if (domainpart.IndexOf("@", 0) < 0
                         && domainpart.IndexOf(".", 0) > 0
                         && domainpart.Substring(0, 1) != "_" && domainpart.Substring(domainpart.Length - 1) != "_"
                         && domainpart.Substring(0, 1) != "-" && domainpart.Substring(domainpart.Length - 1) != "-"
@@ -133,7 +133,7 @@ namespace Seldenix {
             if (foo.IndexOf("@", 0) <= 0) return false;
             if (foo.IndexOf("@", 0) >= foo.Length - 1) return false;
             string p_domainpart = foo.Substring(foo.IndexOf("@", 0) + 1);
-            if (p_domainpart.IndexOf("@", 0) > 0) return false;
+            if (p_domainpart.IndexOf("@", 0) >= 0) return false;
             if (p_domainpart.IndexOf(".", 0) <= 0) return false;
             if (p_domainpart.Substring(0, 1) == "_") return false;
             if (p_domainpart.Substring(p_domainpart.Length - 1) == "_") return false;

@@ -55,9 +55,7 @@ namespace symeDor
                     buf=buf+c;
                 } while (c!='>');
                 buf=buf.Trim();
-                // A tag shorter than 4 characters throws ArgumentOutOfRangeException here, and
-                // nothing in this method catches it.
-                if (buf.Substring(0, 4)!="?xml")
+                if (!buf.StartsWith("?xml"))
                   break;
               }
             }
@@ -74,8 +72,8 @@ namespace symeDor
     {
       using (StreamWriter outfile=new StreamWriter( filename))
       {
-        // The declaration says ISO-8859-1, but StreamWriter writes UTF-8 by default.
-        outfile.WriteLine( "<?xml version = \"1.0\" encoding = \"ISO-8859-1\" standalone = \"yes\" ?>");
+        // StreamWriter writes UTF-8 by default.
+        outfile.WriteLine( "<?xml version = \"1.0\" encoding = \"UTF-8\" standalone = \"yes\" ?>");
         Element.Write_to_file( outfile, 0);
         outfile.Close();
       }

@@ -225,6 +225,8 @@ namespace AddinExpress.OL
     public class ADXOlForm : Form
     {
         public object OutlookAppObj;
+        /// <summary>The inspector the pane sits in.</summary>
+        public object InspectorObj;
     }
 
     public class ADXOlFormsCollectionItem : Component
@@ -275,6 +277,7 @@ namespace AddinExpress.OL
                     if (item.FolderNames.Count > 0 && !item.FolderNames.Contains(folder)) continue;
                     ADXOlForm form = (ADXOlForm)Activator.CreateInstance(owner.GetType().Assembly.GetType(item.FormClassName));
                     form.OutlookAppObj = app;
+                    form.InspectorObj = inspector;
                     form.TopLevel = false;
                     form.FormBorderStyle = FormBorderStyle.None;
                     form.Dock = DockStyle.Top;

@@ -68,7 +68,11 @@ namespace Microsoft.Office.Interop.Outlook
             View.Bind(item);
             View.Send.Click += (s, e) => { if (item.Sent) Close(); };
             Activated += (s, e) => item.Application.activeInspector = this as Inspector;
-            FormClosed += (s, e) => item.Application.Inspectors.Remove(this as Inspector);
+            FormClosed += (s, e) =>
+            {
+                item.Application.Inspectors.Remove(this as Inspector);
+                if (item.Application.activeInspector == this) item.Application.activeInspector = null;
+            };
         }
     }
 

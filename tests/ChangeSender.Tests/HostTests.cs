@@ -37,14 +37,23 @@ namespace ChangeSender.Tests
         {
             cSettings s = h.Seed("anna@firm.example", "sales@firm.example");
             s.Admin_allowProfileEdit = true;
+            // No signatures to choose from: editing keeps the profile's signature.
+            ((cMailprofile)s.Profiles[0]).signature = "Anna";
             s.SaveSettings();
-            h.Start();
+            AddinModule addin = h.Start();
             Outlook.Inspector inspector;
             NewMail(out inspector);
             FormSendAs pane = Pane<FormSendAs>(inspector);
 
+            // An edit is undone when the options are cancelled.
+            Answer(() => Click(pane, "SendAsProperties"),
+                On<ConfigureForm>(f => Click(f, "bEdit")), On<FormMailprofile>(f => { Fill(f, "tbName", "Desk"); Click(f, "btnOK"); }),
+                On<ConfigureForm>(f => Click(f, "btnCancel")));
+            Assert.Equal("anna", ((cMailprofile)addin.Settings.Profiles[0]).decorative_name);
+
             Action<Form> addHelp = f => { Fill(f, "tbName", "Help"); Fill(f, "tbEmail", "help@firm.example"); Click(f, "btnOK"); };
             Answer(() => Click(pane, "SendAsProperties"),
+                On<ConfigureForm>(f => Click(f, "bEdit")), On<FormMailprofile>(f => Click(f, "btnOK")),
                 On<ConfigureForm>(f => Click(f, "bAdd")), On<FormMailprofile>(addHelp),
                 On<ConfigureForm>(f => Click(f, "bAdd")), On<FormMailprofile>(addHelp), On<FormEmailAlreadyExists>(f => Click(f, "btnOK")),
                 On<ConfigureForm>(f => Click(f, "btnOK")));
@@ -52,6 +61,7 @@ namespace ChangeSender.Tests
             cSettings saved = new cSettings();
             saved.LoadSettings(true);
             Assert.Equal(new[] { "anna@firm.example", "sales@firm.example", "help@firm.example" }, saved.Profiles.ToArray().Select(p => p.ToString()));
+            Assert.Equal("Anna", ((cMailprofile)saved.Profiles[0]).signature);
             Assert.Equal(3, ((ComboBox)pane.Controls.Find("cbSendas", true)[0]).Items.Count);
         }
 
@@ -59,17 +69,28 @@ namespace ChangeSender.Tests
         public void Choosing_a_sender_in_the_pane_writes_Send_as_and_the_sent_mail_shows_it()
         {
             h.Seed("anna@firm.example", "sales@firm.example");
-            h.Start();
-            Outlook.Inspector inspector;
+            AddinModule addin = h.Start();
+            Outlook.Inspector inspector, other, closed;
+            Outlook.MailItem first = NewMail(out other);
             Outlook.MailItem mail = NewMail(out inspector);
+            // With no inspector active, the pane still writes to its own mail.
+            NewMail(out closed);
+            closed.Close();
             ((ComboBox)Pane<FormSendAs>(inspector).Controls.Find("cbSendas", true)[0]).SelectedIndex = 1;
             Assert.Equal("sales@firm.example", mail.UserProperties.Find("Send as").Value);
+            Assert.Equal("anna@firm.example", first.UserProperties.Find("Send as").Value);
 
             mail.Send();
             Outlook.Inspector read = h.App.Display(h.App.SentItems.Items.Single());
             Application.DoEvents();
             Assert.Equal("\"sales\" <sales@firm.example>", Pane<FormSentAs>(read).Controls.Find("lblSentas", true)[0].Text);
             Assert.Empty(read.Controls.OfType<FormSendAs>());
+
+            // A default sender that is no profile's, with the first profile hidden: the pane shows
+            // the first displayed profile, and that is the sender.
+            addin.Settings.fixedSenderNewEmail = "old@firm.example";
+            ((cMailprofile)addin.Settings.Profiles[0]).display_in_options = false;
+            Assert.Equal("sales@firm.example", NewMail(out inspector).UserProperties.Find("Send as").Value);
         }
 
         [Fact]

@@ -77,6 +77,11 @@ namespace ChangeSender.Tests
             Assert.False(p.display_in_options);
             Assert.Equal("Sales", p.signature);
             Assert.False(new cChangeSenderAdminConfig().Import_from_Cfg(path + ".missing"));
+
+            // Written by hand, under a short root tag.
+            File.WriteAllText(path, "<cs><profile><section name=\"admin\"><entry name=\"default_email\">bob@firm.example</entry></section></profile></cs>");
+            Assert.True(back.Import_from_Cfg(path));
+            Assert.Equal("bob@firm.example", back.default_email);
         }
     }
 }
