@@ -34,7 +34,7 @@ namespace ChangeSender
 
         public Outlook.MailItem GlobalLastMail;
 
-        private string magicGUID = "{00020386-0000-0000-C000-000000000046}";
+        private string PS_INTERNET_HEADERS = "{00020386-0000-0000-C000-000000000046}";
 	
         //debugging
         public void log(string Comment)
@@ -269,12 +269,12 @@ namespace ChangeSender
         internal bool DoItemSend(object sender, object item)
         {
             // When the add-in is disabled, hidden or unlicensed, the mail goes out untouched.
-            if (((AddinModule.CurrentInstance as AddinModule).Settings).Disable_Addin) //addin killswitch
+            if (Settings.Disable_Addin) //addin killswitch
             {
                 return true;
             }
 
-            if (((AddinModule.CurrentInstance as AddinModule).Settings).Hide_Addin) //addin killswitch
+            if (Settings.Hide_Addin) //addin killswitch
             {
                 return true;
             }
@@ -306,7 +306,7 @@ namespace ChangeSender
                         //search profile for displayname -> set send as
                         string DisplayName = "";
 
-                        foreach (cMailprofile p in (AddinModule.CurrentInstance as AddinModule).Settings.Profiles)
+                        foreach (cMailprofile p in Settings.Profiles)
                         {
                             if (p.emailaddress == RealSender)
                             {
@@ -350,15 +350,13 @@ namespace ChangeSender
 
         private void SetHeader(Object itemObj, string headerName, string _value)
         {
-            IMAPIProp mapiItem = null;
-            mapiItem = itemObj as IMAPIProp;
+            IMAPIProp mapiItem = itemObj as IMAPIProp;
             if (mapiItem != null)
             {
                 IntPtr iidPtr = IntPtr.Zero;
                 IntPtr lpszNameString = IntPtr.Zero;
-                IntPtr lpNameIDPtr = IntPtr.Zero;
+                IntPtr lpPropValuePtr = IntPtr.Zero;
                 IntPtr lpContentsPtr=IntPtr.Zero;
-                IntPtr lpPropsPtr = IntPtr.Zero;
                 IntPtr problems = IntPtr.Zero;
                 IntPtr nameIDsPtr = IntPtr.Zero;
                 IntPtr propTagsPtr = IntPtr.Zero;
@@ -372,14 +370,14 @@ namespace ChangeSender
 
                     //get a new custom prop ID
                     //init
-                    Guid iid = new Guid(magicGUID);
+                    Guid iid = new Guid(PS_INTERNET_HEADERS);
                     nameIDsPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(MAPINAMEID)));
                     iidPtr = Marshal.AllocHGlobal(Marshal.SizeOf(iid));
                     Marshal.StructureToPtr(iid, iidPtr, false);
                     NameArray.lpguid = iidPtr;
                     // A kind of 1 names the property by string, so headerName is used as the
                     // property name within the GUID's namespace.
-                    NameArray.ulKind = (UInt32)1;
+                    NameArray.ulKind = 1;
                     lpszNameString = Marshal.StringToHGlobalUni(headerName);
                     NameArray.lpwstrName = lpszNameString;
                     Marshal.StructureToPtr(NameArray, nameIDsPtr, false);
@@ -388,25 +386,25 @@ namespace ChangeSender
                     // nonzero result skips the write silently.
                     if (mapiItem.GetIDsFromNames(1, ref nameIDsPtr, 2, out propTagsPtr) == 0)
                     {
-                        // The first 32-bit value of the returned tag array is its count, not a
-                        // result code. The single tag follows at offset 4.
-                        Int32 hr = Marshal.ReadInt32(propTagsPtr);
+                        // The first 32-bit value of the returned tag array is its count. The
+                        // single tag follows at offset 4.
+                        Int32 tagCount = Marshal.ReadInt32(propTagsPtr);
 
-                        if (hr == 1)
+                        if (tagCount == 1)
                         {
                             UInt32 pt = (UInt32)Marshal.ReadInt32(new IntPtr(propTagsPtr.ToInt64() + 4));
                             // Keep the property ID from the high word and set the low word to
                             // 0x1E, the MAPI ANSI string type. This matches the
                             // StringToHGlobalAnsi buffer below.
                             pt = ((pt & 0xFFFF0000) | 0x1E);
-                            lpNameIDPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SPropValue)));
+                            lpPropValuePtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(SPropValue)));
                             PropArray.ulPropTag = pt;
                             PropArray.dwAlignPad = 0;
                             lpContentsPtr = Marshal.StringToHGlobalAnsi(_value);
                             PropArray.Value = lpContentsPtr.ToInt64();
-                            Marshal.StructureToPtr(PropArray, lpNameIDPtr, false);
+                            Marshal.StructureToPtr(PropArray, lpPropValuePtr, false);
 
-                            if (mapiItem.SetProps(1, lpNameIDPtr, out lpPropsPtr) == 0)
+                            if (mapiItem.SetProps(1, lpPropValuePtr, out problems) == 0)
                             {
                                 try
                                 {
@@ -428,10 +426,10 @@ namespace ChangeSender
                     {
                         Marshal.FreeHGlobal(lpContentsPtr);
                     }
-                    if (lpNameIDPtr != IntPtr.Zero)
+                    if (lpPropValuePtr != IntPtr.Zero)
                     {
-                        Marshal.DestroyStructure(lpNameIDPtr, typeof(SPropValue));
-                        Marshal.FreeHGlobal(lpNameIDPtr);
+                        Marshal.DestroyStructure(lpPropValuePtr, typeof(SPropValue));
+                        Marshal.FreeHGlobal(lpPropValuePtr);
                     }
                     if (propTagsPtr != IntPtr.Zero)
                     {
@@ -480,11 +478,11 @@ namespace ChangeSender
                     // export is chosen by pointer size. The 8-byte case is 64-bit Outlook.
                     if (IntPtr.Size == 8)
                     {
-                        MAPI.HrGetOneProp64(imessage, (UInt32)0x007D001E, out lptaggedvalue);//64bit O2010
+                        MAPI.HrGetOneProp64(imessage, 0x007D001E, out lptaggedvalue);//64bit O2010
                     }
                     else
                     {
-                        MAPI.HrGetOneProp(imessage, (UInt32)0x007D001E, out lptaggedvalue);
+                        MAPI.HrGetOneProp(imessage, 0x007D001E, out lptaggedvalue);
                     }
                     // The property value field holds a pointer to an ANSI string, so the raw
                     // header block is read as ANSI text. If any step throws, the catch leaves
@@ -692,7 +690,7 @@ namespace ChangeSender
                                 //if any tovalue or ccvalue =="from" -> sentas == from
                                 foreach (string str in ToValues)
                                 {
-                                    foreach (cMailprofile p in (AddinModule.CurrentInstance as AddinModule).Settings.Profiles)
+                                    foreach (cMailprofile p in Settings.Profiles)
                                     {
                                         // Both sides are lowercased here. The later steps
                                         // lowercase only the header side, so profile addresses
@@ -720,7 +718,7 @@ namespace ChangeSender
                                 //if x-changesender -> use that.
                                 if (!foundfrom)
                                 {
-                                    foreach (cMailprofile p in (AddinModule.CurrentInstance as AddinModule).Settings.Profiles)
+                                    foreach (cMailprofile p in Settings.Profiles)
                                     {
                                         if (p.emailaddress == XChangeSenderValue.ToLower())
                                         {
@@ -746,7 +744,7 @@ namespace ChangeSender
                                         if (Email_Utilities.IsValidEmail(to))
                                         {
                                             //in profiles?
-                                            foreach (cMailprofile p in (AddinModule.CurrentInstance as AddinModule).Settings.Profiles)
+                                            foreach (cMailprofile p in Settings.Profiles)
                                             {
                                                 if (p.emailaddress == to.ToLower())
                                                 {
@@ -875,7 +873,7 @@ namespace ChangeSender
                             //if any tovalue or ccvalue =="from" -> sentas == from
                             foreach (string str in ToValues)
                             {
-                                foreach (cMailprofile p in (AddinModule.CurrentInstance as AddinModule).Settings.Profiles)
+                                foreach (cMailprofile p in Settings.Profiles)
                                 {
                                     if (p.emailaddress.ToLower() == str.ToLower())
                                     {
@@ -900,7 +898,7 @@ namespace ChangeSender
                             //if x-changesender -> use that.
                             if (!foundfrom)
                             {
-                                foreach (cMailprofile p in (AddinModule.CurrentInstance as AddinModule).Settings.Profiles)
+                                foreach (cMailprofile p in Settings.Profiles)
                                 {
                                     if (p.emailaddress == XChangeSenderValue.ToLower())
                                     {
@@ -924,7 +922,7 @@ namespace ChangeSender
                                     if (Email_Utilities.IsValidEmail(to))
                                     {
                                         //in profiles?
-                                        foreach (cMailprofile p in (AddinModule.CurrentInstance as AddinModule).Settings.Profiles)
+                                        foreach (cMailprofile p in Settings.Profiles)
                                         {
                                             if (p.emailaddress == to.ToLower())
                                             {

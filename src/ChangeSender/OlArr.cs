@@ -7,7 +7,7 @@ namespace ChangeSender
 
 	#endregion
 
-	#region MAPIINAMEID
+	#region MAPINAMEID
 
     /// <summary>
     /// Sequential layout matching MAPI: the union after ulKind holds a string pointer here.
