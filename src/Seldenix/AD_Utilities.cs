@@ -21,19 +21,18 @@ namespace Seldenix
       try
       {
         string strUsername = System.Environment.UserName;
-        string strUserDomain = System.Environment.UserDomainName;
         // The default naming context from rootDSE makes the search cover the whole domain tree of
         // the logged-on user.
         string rootAddress;
         using (DirectoryEntry rootEntry = new DirectoryEntry("LDAP://rootDSE"))
           rootAddress = rootEntry.Properties["defaultNamingContext"].Value.ToString();
-        string filterAttribute = @"LDAP://" + rootAddress;
+        string ldapPath = @"LDAP://" + rootAddress;
 
         // The user name is escaped so characters such as * or ( cannot change the filter.
         string strFilter = "(&(samAccountName=" + EscapeLdapFilterValue(strUsername) + ")(objectCategory=person)(objectClass=user))";
 
         SearchResult result = null;
-        using (DirectoryEntry entry = new DirectoryEntry(filterAttribute))
+        using (DirectoryEntry entry = new DirectoryEntry(ldapPath))
         {
           using (DirectorySearcher mySearcher = new DirectorySearcher(entry))
           {
@@ -47,13 +46,13 @@ namespace Seldenix
             // A missing displayName or mail attribute also throws here, so the user gets no
             // addresses at all.
             Full_Name = result.Properties["displayName"][0] as String;
-            String testetc = result.Properties["mail"][0] as String;
-            Emails.Add(testetc);
-            foreach (string testetc2 in result.Properties["proxyaddresses"])
+            String mail = result.Properties["mail"][0] as String;
+            Emails.Add(mail);
+            foreach (string proxyaddress in result.Properties["proxyaddresses"])
             {
-              if (testetc2.ToLower().StartsWith("smtp:"))
+              if (proxyaddress.ToLower().StartsWith("smtp:"))
               {
-                Emails.Add(testetc2.Substring(5));
+                Emails.Add(proxyaddress.Substring(5));
               }
             }
           }

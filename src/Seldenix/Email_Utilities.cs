@@ -21,9 +21,9 @@ namespace Seldenix {
 
         // experimental ---------------------------------------------
         public static string ExtractAddressfromEmailString(string instr) {
-            ArrayList foo = Parse_Mailaddresses(instr);
-            if (foo.Count == 0) return "";
-            return foo[0].ToString().ToLower();
+            ArrayList addresses = Parse_Mailaddresses(instr);
+            if (addresses.Count == 0) return "";
+            return addresses[0].ToString().ToLower();
         }
 
         public static bool char_ok_in_mailaddress(char achar) {
@@ -70,42 +70,42 @@ namespace Seldenix {
 
         public static string ExtractDisplaynamefromEmailString(string instr) {
             if (instr.IndexOf("\"") < 0) return "";
-            string foo = instr.Substring(instr.IndexOf("\"") + 1);
-            if (foo.IndexOf("\"") < 0) return "";
-            return foo.Substring(0, foo.IndexOf("\""));
+            string rest = instr.Substring(instr.IndexOf("\"") + 1);
+            if (rest.IndexOf("\"") < 0) return "";
+            return rest.Substring(0, rest.IndexOf("\""));
 
         }
 
         public static ArrayList Parse_Mailaddresses(string instr) {
-            string foo;
+            string address;
             string remainder = instr;
             remainder = remainder.ToLower();
             ArrayList back = new ArrayList();
             while (remainder.Length > 0) {
-                foo = "";
+                address = "";
                 while (remainder.Length > 0 && !char_ok_in_mailaddress(remainder[0], true))
                     remainder = remainder.Substring(1);
                 while (remainder.Length > 0 && char_ok_in_mailaddress(remainder[0])) {
-                    foo += remainder[0];
+                    address += remainder[0];
                     remainder = remainder.Substring(1);
                 }
-                while (foo.Length > 0 && !char_ok_in_mailaddress(foo.Substring(foo.Length - 1)[0], true))
-                    foo = foo.Substring(0, foo.Length - 1);
+                while (address.Length > 0 && !char_ok_in_mailaddress(address.Substring(address.Length - 1)[0], true))
+                    address = address.Substring(0, address.Length - 1);
 
-                foo = foo.ToLower();
-                if (foo.IndexOf("@", 0) > 0 && foo.IndexOf("@", 0) < foo.Length - 1) {
-                    string domainpart = foo.Substring(foo.IndexOf("@", 0) + 1);
+                address = address.ToLower();
+                if (address.IndexOf("@", 0) > 0 && address.IndexOf("@", 0) < address.Length - 1) {
+                    string domainpart = address.Substring(address.IndexOf("@", 0) + 1);
                     if (domainpart.IndexOf("@", 0) < 0
                         && domainpart.IndexOf(".", 0) > 0
                         && domainpart.Substring(0, 1) != "_" && domainpart.Substring(domainpart.Length - 1) != "_"
                         && domainpart.Substring(0, 1) != "-" && domainpart.Substring(domainpart.Length - 1) != "-"
                         && domainpart.Substring(0, 1) != "." && domainpart.Substring(domainpart.Length - 1) != ".") {
-                        string localpart = foo.Substring(0, foo.IndexOf("@", 0));
+                        string localpart = address.Substring(0, address.IndexOf("@", 0));
                         if (localpart.Length >= 1 &&
                             localpart.Substring(localpart.Length - 1) != "_" &&
                             localpart.Substring(0, 1) != "-" && localpart.Substring(localpart.Length - 1) != "-" &&
                             localpart.Substring(0, 1) != "." && localpart.Substring(localpart.Length - 1) != ".")
-                            back.Add(foo);
+                            back.Add(address);
                     }
 
                 }
@@ -115,24 +115,24 @@ namespace Seldenix {
 
         public static bool Parse_Mailaddress(string instr, out string fulladdress, out string localpart,
                                             out string domainpart) {
-            string foo;
+            string address;
             string remainder = instr;
             remainder = remainder.ToLower();
             fulladdress = ""; localpart = ""; domainpart = "";
-            foo = "";
+            address = "";
             while (remainder.Length > 0 && !char_ok_in_mailaddress(remainder[0], true))
                 remainder = remainder.Substring(1);
             while (remainder.Length > 0 && char_ok_in_mailaddress(remainder[0])) {
-                foo += remainder[0];
+                address += remainder[0];
                 remainder = remainder.Substring(1);
             }
-            while (foo.Length > 0 && !char_ok_in_mailaddress(foo.Substring(foo.Length - 1)[0], true))
-                foo = foo.Substring(0, foo.Length - 1);
+            while (address.Length > 0 && !char_ok_in_mailaddress(address.Substring(address.Length - 1)[0], true))
+                address = address.Substring(0, address.Length - 1);
 
-            foo = foo.ToLower();
-            if (foo.IndexOf("@", 0) <= 0) return false;
-            if (foo.IndexOf("@", 0) >= foo.Length - 1) return false;
-            string p_domainpart = foo.Substring(foo.IndexOf("@", 0) + 1);
+            address = address.ToLower();
+            if (address.IndexOf("@", 0) <= 0) return false;
+            if (address.IndexOf("@", 0) >= address.Length - 1) return false;
+            string p_domainpart = address.Substring(address.IndexOf("@", 0) + 1);
             if (p_domainpart.IndexOf("@", 0) >= 0) return false;
             if (p_domainpart.IndexOf(".", 0) <= 0) return false;
             if (p_domainpart.Substring(0, 1) == "_") return false;
@@ -141,14 +141,14 @@ namespace Seldenix {
             if (p_domainpart.Substring(p_domainpart.Length - 1) == "-") return false;
             if (p_domainpart.Substring(0, 1) == ".") return false;
             if (p_domainpart.Substring(p_domainpart.Length - 1) == ".") return false;
-            string p_localpart = foo.Substring(0, foo.IndexOf("@", 0));
+            string p_localpart = address.Substring(0, address.IndexOf("@", 0));
             if (p_localpart.Length < 1) return false;
             if (p_localpart.Substring(p_localpart.Length - 1) == "_") return false;
             if (p_localpart.Substring(0, 1) == "-") return false;
             if (p_localpart.Substring(p_localpart.Length - 1) == "-") return false;
             if (p_localpart.Substring(0, 1) == ".") return false;
             if (p_localpart.Substring(p_localpart.Length - 1) == ".") return false;
-            fulladdress = foo; localpart = p_localpart; domainpart = p_domainpart;
+            fulladdress = address; localpart = p_localpart; domainpart = p_domainpart;
             return true;
 
         }
