@@ -309,12 +309,12 @@ namespace symeDor
       for (i=0; i<indent; i++) 
         prefix+=" ";
 
-      string bl;
+      string end_name;
       // The closing tag uses only the element name, without attributes.
       if (Name.IndexOf(" ")<0)
-        bl=Name;
+        end_name=Name;
       else
-        bl=Name.Substring( 0, Name.IndexOf(" "));
+        end_name=Name.Substring( 0, Name.IndexOf(" "));
 
       if ((sub_elements.Count)>0)
       {
@@ -324,10 +324,10 @@ namespace symeDor
         foreach (symeDor_Element e in sub_elements)
           e.Write_to_file( outfile, indent+2);
         if (Name!="")
-          outfile.WriteLine( prefix+"</"+bl+">");
+          outfile.WriteLine( prefix+"</"+end_name+">");
       }
       else
-        outfile.WriteLine( prefix+"<"+Name+">"+HttpUtility.HtmlEncode(Value)+"</"+bl+">");
+        outfile.WriteLine( prefix+"<"+Name+">"+HttpUtility.HtmlEncode(Value)+"</"+end_name+">");
     }
     /// <summary>
     /// Reads children until the matching closing tag. Only the text just before the closing tag is
@@ -335,14 +335,14 @@ namespace symeDor
     /// </summary>
     public bool Read_from_file( StreamReader infile)
     {
-      string bl;
-      string buf;
-      string al;
+      string tag;
+      string tag_name;
+      string own_name;
       do
       {
         int get;
 
-        string temp="";
+        string text="";
 
         char c;
         do
@@ -354,16 +354,16 @@ namespace symeDor
           {
             c=(char) get;
             if (c!='<')
-              temp=temp+c;
+              text=text+c;
           }
         } while (c!='<');
 	// String.Replace returns a new string and these results are dropped; only Trim takes effect.
-	temp.Replace("\r","");
-	temp.Replace("\n","");
-	temp=temp.Trim();
+	text.Replace("\r","");
+	text.Replace("\n","");
+	text=text.Trim();
 
 
-        bl="";
+        tag="";
         do
         {
           get=infile.Read();
@@ -373,31 +373,31 @@ namespace symeDor
           {
             c=(char) get;
             if (c!='>')
-              bl=bl+c;
+              tag=tag+c;
           }
         } while (c!='>');
-        bl=bl.Trim();
+        tag=tag.Trim();
 
-        Value=HttpUtility.HtmlDecode( temp);
+        Value=HttpUtility.HtmlDecode( text);
 
-        if (bl.IndexOf(" ")<0)
-          buf=bl;
+        if (tag.IndexOf(" ")<0)
+          tag_name=tag;
         else
-          buf=bl.Substring( 0, bl.IndexOf(" "));
+          tag_name=tag.Substring( 0, tag.IndexOf(" "));
         
         if (Name.IndexOf(" ")<0)
-          al=Name;
+          own_name=Name;
         else
-          al=Name.Substring( 0, Name.IndexOf(" "));
+          own_name=Name.Substring( 0, Name.IndexOf(" "));
 
-        if (buf.ToLower()!="/"+al.ToLower())
+        if (tag_name.ToLower()!="/"+own_name.ToLower())
         {
-          symeDor_Element add_new=new symeDor_Element( bl);
+          symeDor_Element add_new=new symeDor_Element( tag);
           if (!add_new.Read_from_file( infile))
             return false;
           Add( add_new);
         }
-      } while (buf.ToLower()!="/"+al.ToLower());
+      } while (tag_name.ToLower()!="/"+own_name.ToLower());
 
       return true;
     }
