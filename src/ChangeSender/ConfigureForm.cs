@@ -102,7 +102,6 @@ namespace ChangeSender
 			}
 
 			Mailprofiles = new ArrayList();
-			Mailprofiles.Clear();
 			// Profile objects are copied, so edits made through mp.Edit reach the stored objects
 			// only in OK_Click.
 			foreach (cMailprofile mp in (ADXAddinModule.CurrentInstance as AddinModule).Settings.Profiles)
@@ -233,24 +232,24 @@ namespace ChangeSender
 		/// </summary>
 		void Fill_Listbox()
 		{
-			ArrayList pos1 = new ArrayList();
+			ArrayList reordered = new ArrayList();
 			foreach(cMailprofile mp in Mailprofiles)
 			{
 				if (mp.display_in_options == true)
 				{
-					pos1.Add(mp);
+					reordered.Add(mp);
 				}
 			}
 			foreach(cMailprofile mp in Mailprofiles)
 			{
 				if (mp.display_in_options == false)
 				{
-					pos1.Add(mp);
+					reordered.Add(mp);
 				}
 			}
 			// Fill_Listbox replaces Mailprofiles with a reordered copy, so any index taken before
 			// the call can point at a different profile afterwards.
-			Mailprofiles = pos1;
+			Mailprofiles = reordered;
 			
 			cbProfiles.Items.Clear();
 			foreach(cMailprofile mp in Mailprofiles)
@@ -500,7 +499,6 @@ namespace ChangeSender
 				(ADXAddinModule.CurrentInstance as AddinModule).Settings.Admin_default_email = cfg.default_email;
 				(ADXAddinModule.CurrentInstance as AddinModule).Settings.Admin_fixedSender = cfg.fixedSender;
 				(ADXAddinModule.CurrentInstance as AddinModule).Settings.Admin_fixedSenderNewEmail = cfg.fixedSenderNewEmail;
-				(ADXAddinModule.CurrentInstance as AddinModule).Settings.Profiles.Clear();
 				(ADXAddinModule.CurrentInstance as AddinModule).Settings.Profiles.Clear();
 				foreach(cMailprofile mc in cfg.Mailprofiles)
 				{

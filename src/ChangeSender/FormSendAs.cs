@@ -113,7 +113,7 @@ namespace ChangeSender
             wr.Dispose();
         }
       }
-      catch (System.IO.IOException e)
+      catch (System.IO.IOException)
       {
       }
       finally
@@ -406,16 +406,16 @@ namespace ChangeSender
                         beginning_--;
                       if (beginning_ == 0)
                         beginning_ = end_;
-                      // mit is the text from the paragraph containing the end anchor up to that
-                      // anchor; it is kept after the new end marker.
-                      String mit = mailitem.HTMLBody.Substring(beginning_, end_ - beginning_);
+                      // end_paragraph is the text from the paragraph containing the end anchor up to
+                      // that anchor; it is kept after the new end marker.
+                      String end_paragraph = mailitem.HTMLBody.Substring(beginning_, end_ - beginning_);
 
                       mailitem.HTMLBody =
                         body_before_sig
                         + "<p class=MsoNormal><a name=\"_cssigs\"></a>&nbsp;</p>"
                         + signature
                         + "<p class=MsoNormal><a name=\"_cssige\"></a></p>"
-                        + mit
+                        + end_paragraph
                         + body_after_sig
                         ;
                     }

@@ -170,7 +170,7 @@ namespace ChangeSender
         public override void SaveSettings()
         {
             System.GC.Collect();
-            string filename = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\ChangeSender.config"; ;
+            string filename = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\ChangeSender.config";
 
             // prepare validationcode
             Base26Calculations.Base26 v = new Base26Calculations.Base26(this.ID) +
